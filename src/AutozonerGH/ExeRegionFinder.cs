@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Geometry;
+
+namespace AutozonerGH
+{
+    /// <summary>
+    /// Follows chains of connected two-point polylines by choosing among neighbours by angle.
+    /// </summary>
+    public class ExeRegionFinder
+    {
+        #region members
+
+        /// <summary>
+        /// These lists are shared by every call on this instance, and nothing here clears them.
+        /// </summary>
+        List<LineCurve> Candidates = new List<LineCurve>();
+        List<LineCurve> Regions = new List<LineCurve>();
+        #endregion
+        #region Main Methods
+
+        public List<List<LineCurve>> ExeFinder(List<Polyline> FootPrint)
+        {
+            List<List<LineCurve>> RegionRepository = new List<List<LineCurve>>();
+            foreach (Polyline pl in FootPrint)
+            {
+                List<LineCurve> candidateLine = FindCandidate(pl, FootPrint);
+                LineCurve lc = TypeShift(pl);
+                MinAngleDetect(lc, ref Regions);
+                RegionRepository.Add(Regions);
+            }
+            return RegionRepository;
+        }
+        #endregion
+
+        #region Sub Methods
+
+        /// <summary>
+        /// Find the first or last connected polyline.
+        /// </summary>
+        public List<LineCurve> FindCandidate(Polyline SelectedLine, List<Polyline> LinesGroup)
+        {
+            // Uses exact Point3d equality with no tolerance. Only polylines touching
+            // SelectedLine's start are gathered, and the selected line matches itself as
+            // First-First.
+            foreach (Polyline pl in LinesGroup)
+            {
+                Point3d start = SelectedLine.First;
+                Point3d finish = SelectedLine.Last;
+                if (pl.First == start) //First-First
+                { LineCurve candidate0 = new LineCurve(pl.First, pl.Last);
+                    Candidates.Add(candidate0);
+                }
+                // A polyline that ends at the start is reversed so every candidate points away
+                // from the shared vertex.
+                if (pl.Last == start) //Last-First
+                {LineCurve candidate1 = new LineCurve(pl.Last, pl.First);
+                    Candidates.Add(candidate1);
+                }
+            }
+            return Candidates;
+        }
+
+        /// <summary>
+        /// Convert Polyline class to LineCurve class
+        /// </summary>
+        public LineCurve TypeShift(Polyline InputPL)
+        {
+            // Keeps only the end points; any intermediate vertices are dropped.
+            LineCurve lc = new LineCurve();
+            lc.SetStartPoint(InputPL.First);
+            lc.SetEndPoint(InputPL.Last);
+            return lc;
+        }
+
+        /// <summary>
+        /// Find angle between two LineCurves
+        /// </summary>
+        public double VectorAngle(LineCurve L0, LineCurve L1)
+        {
+            // Vector3d.VectorAngle returns an unsigned angle from 0 to π, so a left turn and a
+            // right turn of the same size look alike.
+            Vector3d V0 = new Vector3d(
+                L0.PointAtEnd.X - L0.PointAtStart.X,
+                L0.PointAtEnd.Y - L0.PointAtStart.Y,
+                L0.PointAtEnd.Z - L0.PointAtStart.Z);
+            Vector3d V1 = new Vector3d(L1.PointAtEnd.X - L1.PointAtStart.X,
+                L1.PointAtEnd.Y - L1.PointAtStart.Y,
+                L1.PointAtEnd.Z - L1.PointAtStart.Z);
+            double VectorAngle = Vector3d.VectorAngle(V0, V1);
+            return VectorAngle;
+        }
+
+        /// <summary>
+        /// Find the lines with smallest angle to the selected line.
+        /// </summary>
+        public void MinAngleDetect(LineCurve SelectedLine, ref List<LineCurve> Regions)
+        {
+            LineCurve MinAngleLine = new LineCurve();
+            // Angles are used as keys, so two candidates at exactly the same angle make Add throw.
+            var AngContainer = new Dictionary<double, LineCurve>();
+            List<double> angList = new List<double>();
+            double angle360 = 2 * Math.PI;
+            double minAngle = 0;
+
+            // With no candidates, the Min call below throws.
+            foreach (LineCurve lc in Candidates)
+            {
+                double angle = VectorAngle(SelectedLine, lc);
+                angList.Add(angle);
+                AngContainer.Add(angle, lc);
+            }
+            minAngle = angList.Min(r => angle360);
+            MinAngleLine = AngContainer[minAngle];
+            if (MinAngleLine != SelectedLine)
+            {
+                Regions.Add(MinAngleLine);
+                MinAngleDetect(MinAngleLine, ref Regions);
+            }
+            
+        }
+        #endregion
+    }
+}
