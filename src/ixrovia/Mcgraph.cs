@@ -36,7 +36,7 @@ namespace ixrovia
         
         internal List<List<double>> switchEventTimes;            ///< times of switch-events for each mc
         internal List<Dictionary<double, List<McgraphCrashEvent>>> crashEvents;
-        internal Priority_Queue.SimplePriorityQueue<McgraphEvent> events;   ///< events for mcgraph
+        internal Priority_Queue.SimplePriorityQueue<McgraphEvent, double> events;   ///< events for mcgraph
         internal epsilons eps;
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace ixrovia
             walls = new List<Segment>();
             switchEventTimes = new List<List<double>>();
             crashEvents = new List<Dictionary<double, List<McgraphCrashEvent>>>();
-            events = new Priority_Queue.SimplePriorityQueue<McgraphEvent>();
+            events = new Priority_Queue.SimplePriorityQueue<McgraphEvent, double>();
             eps = getDefaultEpsilons();
         }
 
