@@ -13,7 +13,7 @@ namespace AutozonerGH
         #region members
 
         /// <summary>
-        /// These lists are shared by every call on this instance, and nothing here clears them.
+        /// ExeFinder starts both lists anew for every polyline's search.
         /// </summary>
         List<LineCurve> Candidates = new List<LineCurve>();
         List<LineCurve> Regions = new List<LineCurve>();
@@ -25,6 +25,8 @@ namespace AutozonerGH
             List<List<LineCurve>> RegionRepository = new List<List<LineCurve>>();
             foreach (Polyline pl in FootPrint)
             {
+                Candidates = new List<LineCurve>();
+                Regions = new List<LineCurve>();
                 List<LineCurve> candidateLine = FindCandidate(pl, FootPrint);
                 LineCurve lc = TypeShift(pl);
                 MinAngleDetect(lc, ref Regions);
@@ -111,7 +113,7 @@ namespace AutozonerGH
                 angList.Add(angle);
                 AngContainer.Add(angle, lc);
             }
-            minAngle = angList.Min(r => angle360);
+            minAngle = angList.Min();
             MinAngleLine = AngContainer[minAngle];
             if (MinAngleLine != SelectedLine)
             {

@@ -10,7 +10,7 @@ namespace AutozonerGH
 	/// Subtracts the clip polygons from the subjects using even-odd filling, so overlapping subject
 	/// paths cancel rather than merge.
 	/// </summary>
-	public void Difference (List<List<IntPoint>> Subjects, List<List<IntPoint>> ClipPolys)
+	public List<List<IntPoint>> Difference (List<List<IntPoint>> Subjects, List<List<IntPoint>> ClipPolys)
 	{
 		List<List<IntPoint>> solution = new List<List<IntPoint>>();
 		Clipper c = new Clipper();
@@ -18,6 +18,7 @@ namespace AutozonerGH
 		c.AddPaths(ClipPolys, PolyType.ptClip, true);
 		c.Execute(ClipType.ctDifference, solution, PolyFillType.pftEvenOdd, PolyFillType.pftEvenOdd);
 		solution = Clipper.SimplifyPolygons(solution, PolyFillType.pftEvenOdd);
+		return solution;
 	}
 	}
 }
