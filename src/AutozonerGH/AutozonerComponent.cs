@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using Rhino.Geometry.Intersect;
 
 namespace AutozonerGH
 {

@@ -1,4 +1,3 @@
-using Rhino.IO;
 using Rhino;
 using Rhino.Geometry;
 using System.Collections.Generic;

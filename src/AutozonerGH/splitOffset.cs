@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Rhino.Geometry;
 using Grasshopper.Kernel;
-using Rhino.DocObjects;
 using Grasshopper.Kernel.Data;
-using Grasshopper.GUI.Gradient;
-using Rhino.UI;
 
 namespace AutozonerGH
 {
