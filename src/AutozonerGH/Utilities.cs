@@ -38,8 +38,8 @@ namespace AutozonerGH
                 Vector3d ToNext = new Vector3d(Next) - new Vector3d(Corner);
                 if (Vector3d.VectorAngle(ToPrevious, ToNext) < Angle)
                 {
-                    Result.Add(Along(Corner, ToPrevious, Distance));
-                    Result.Add(Along(Corner, ToNext, Distance));
+                    Result.Add(Toward(Corner, Previous, Distance));
+                    Result.Add(Toward(Corner, Next, Distance));
                 }
                 else
                 {
@@ -50,10 +50,10 @@ namespace AutozonerGH
             return Result;
         }
 
-        private static Point3d Along(Point3d Start, Vector3d Direction, double Distance)
+        private static Point3d Toward(Point3d Start, Point3d Target, double Distance)
         {
-            double Scale = Distance / Direction.Length;
-            return new Point3d(Start.X + Direction.X * Scale, Start.Y + Direction.Y * Scale, Start.Z + Direction.Z * Scale);
+            double Scale = Distance / Start.DistanceTo(Target);
+            return new Point3d(Start.X + (Target.X - Start.X) * Scale, Start.Y + (Target.Y - Start.Y) * Scale, Start.Z + (Target.Z - Start.Z) * Scale);
         }
 
         /// <summary>

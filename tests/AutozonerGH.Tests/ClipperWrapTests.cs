@@ -3,32 +3,12 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Xunit;
+using static AutozonerGH.Tests.Shapes;
 
 namespace AutozonerGH.Tests
 {
     public class ClipperWrapTests
     {
-        private static Polyline Closed(params double[] xy)
-        {
-            Polyline polyline = new Polyline();
-            for (int i = 0; i < xy.Length; i += 2)
-            {
-                polyline.Add(new Point3d(xy[i], xy[i + 1], 0));
-            }
-            polyline.Add(polyline[0]);
-            return polyline;
-        }
-
-        private static double Area(Polyline polyline)
-        {
-            double twice = 0;
-            for (int i = 0; i + 1 < polyline.Count; i++)
-            {
-                twice += polyline[i].X * polyline[i + 1].Y - polyline[i + 1].X * polyline[i].Y;
-            }
-            return twice / 2;
-        }
-
         [Fact]
         public void ShrinkingAnLKeepsItsInnerCornerSharp()
         {
