@@ -38,6 +38,86 @@ namespace Rhino.Geometry
             get { return Vertices.Count >= 3 && Vertices[0] == Vertices[Vertices.Count - 1]; }
         }
 
+        public Point3d PointAtStart
+        {
+            get { return Vertices[0]; }
+        }
+
+        public Point3d PointAtEnd
+        {
+            get { return Vertices[Vertices.Count - 1]; }
+        }
+
+        /// <summary>
+        /// Reverses the order of the points, so that start and end swap.
+        /// </summary>
+        public bool Reverse()
+        {
+            Vertices.Reverse();
+            return true;
+        }
+
+        /// <summary>
+        /// Joins the curves in list order into new curves: each curve is added, reversed if need
+        /// be, at the end or else the start of the curve being built when one of its ends lies
+        /// within joinTolerance of that end, and otherwise starts the next curve. Curves that
+        /// would meet only out of list order are not joined. The input curves are not changed.
+        /// </summary>
+        public static Curve[] JoinCurves(IEnumerable<Curve> inputCurves, double joinTolerance)
+        {
+            List<Curve> joined = new List<Curve>();
+            List<Point3d> chain = null;
+            foreach (Curve curve in inputCurves)
+            {
+                List<Point3d> points = new List<Point3d>(curve.Vertices);
+                if (chain == null)
+                {
+                    chain = points;
+                    continue;
+                }
+                Point3d start = chain[0];
+                Point3d end = chain[chain.Count - 1];
+                bool atEnd = true;
+                if (points[0].DistanceTo(end) <= joinTolerance)
+                {
+                    // Already runs on from the end.
+                }
+                else if (points[points.Count - 1].DistanceTo(end) <= joinTolerance)
+                {
+                    points.Reverse();
+                }
+                else if (points[points.Count - 1].DistanceTo(start) <= joinTolerance)
+                {
+                    atEnd = false;
+                }
+                else if (points[0].DistanceTo(start) <= joinTolerance)
+                {
+                    points.Reverse();
+                    atEnd = false;
+                }
+                else
+                {
+                    joined.Add(new PolylineCurve(chain));
+                    chain = points;
+                    continue;
+                }
+                // The shared point is kept once, from the curve being built.
+                if (atEnd)
+                {
+                    chain.AddRange(points.GetRange(1, points.Count - 1));
+                }
+                else
+                {
+                    chain.InsertRange(0, points.GetRange(0, points.Count - 1));
+                }
+            }
+            if (chain != null)
+            {
+                joined.Add(new PolylineCurve(chain));
+            }
+            return joined.ToArray();
+        }
+
         /// <summary>
         /// Gives the curve's points as a polyline; false when it has fewer than two points.
         /// </summary>
@@ -189,16 +269,6 @@ namespace Rhino.Geometry
         public LineCurve(Point3d from, Point3d to)
             : base(new[] { from, to })
         {
-        }
-
-        public Point3d PointAtStart
-        {
-            get { return Vertices[0]; }
-        }
-
-        public Point3d PointAtEnd
-        {
-            get { return Vertices[1]; }
         }
 
         public bool SetStartPoint(Point3d point)
