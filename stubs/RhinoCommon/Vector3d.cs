@@ -5,9 +5,9 @@ namespace Rhino.Geometry
 {
     public struct Vector3d
     {
-        public readonly double X;
-        public readonly double Y;
-        public readonly double Z;
+        internal readonly double X;
+        internal readonly double Y;
+        internal readonly double Z;
 
         public Vector3d(double x, double y, double z)
         {
