@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Rhino.Geometry;
 
@@ -11,13 +10,12 @@ namespace AutozonerGH
     /// </summary>
     public class CurvesTopology
     {
-        private readonly Curve[] m_curves;
+        private readonly List<Curve> m_curves;
         private readonly double m_tolerance;
         private readonly List<Point3d> m_vertices = new List<Point3d>();
-        private readonly EdgeAddress[] m_edges;
-        private readonly NodeAddress[] m_nodes;
-        /// the edges at each vertex, one vertex's run after another, as NodeAddress points into it
-        private readonly int[] m_nodeEdges;
+        private readonly List<EdgeAddress> m_edges = new List<EdgeAddress>();
+        /// the edges at each vertex
+        private readonly List<List<int>> m_vertexEdges = new List<List<int>>();
 
         /// <summary>
         /// An end joins the nearest vertex within tolerance, and otherwise makes a new vertex at
@@ -25,55 +23,15 @@ namespace AutozonerGH
         /// </summary>
         public CurvesTopology(IList<Curve> curves, double tolerance)
         {
-            if (curves == null)
-            {
-                throw new ArgumentNullException("curves");
-            }
-            if (!(tolerance >= 0))
-            {
-                throw new ArgumentOutOfRangeException("tolerance", "The tolerance must be 0 or more.");
-            }
+            m_curves = new List<Curve>(curves);
             m_tolerance = tolerance;
-            m_curves = new Curve[curves.Count];
-            m_edges = new EdgeAddress[curves.Count];
-
-            // Ends are looked up in a grid of cells no smaller than the tolerance, so a vertex
-            // within tolerance of an end lies in the end's cell or a neighbouring one.
-            double cellSize = tolerance > 0 ? tolerance : 1;
-            Dictionary<(long, long, long), List<int>> cells = new Dictionary<(long, long, long), List<int>>();
-            for (int i = 0; i < curves.Count; i++)
+            for (int i = 0; i < m_curves.Count; i++)
             {
-                if (curves[i] == null)
-                {
-                    throw new ArgumentException("Curve " + i + " is null.", "curves");
-                }
-                m_curves[i] = curves[i];
-                int a = FindOrAddVertex(curves[i].PointAtStart, cells, cellSize);
-                int b = FindOrAddVertex(curves[i].PointAtEnd, cells, cellSize);
-                m_edges[i] = new EdgeAddress(a, b);
-            }
-
-            // Each edge is listed at both its vertices, so twice at a vertex holding both its ends.
-            int[] counts = new int[m_vertices.Count];
-            foreach (EdgeAddress edge in m_edges)
-            {
-                counts[edge.A]++;
-                counts[edge.B]++;
-            }
-            m_nodes = new NodeAddress[m_vertices.Count];
-            int[] next = new int[m_vertices.Count];
-            int offset = 0;
-            for (int v = 0; v < m_vertices.Count; v++)
-            {
-                m_nodes[v] = new NodeAddress(offset, counts[v]);
-                next[v] = offset;
-                offset += counts[v];
-            }
-            m_nodeEdges = new int[offset];
-            for (int i = 0; i < m_edges.Length; i++)
-            {
-                m_nodeEdges[next[m_edges[i].A]++] = i;
-                m_nodeEdges[next[m_edges[i].B]++] = i;
+                int a = VertexOf(m_curves[i].PointAtStart);
+                int b = VertexOf(m_curves[i].PointAtEnd);
+                m_edges.Add(new EdgeAddress(a, b));
+                m_vertexEdges[a].Add(i);
+                m_vertexEdges[b].Add(i);
             }
         }
 
@@ -90,7 +48,7 @@ namespace AutozonerGH
         /// </summary>
         public int EdgeLength
         {
-            get { return m_edges.Length; }
+            get { return m_edges.Count; }
         }
 
         /// <summary>
@@ -114,7 +72,7 @@ namespace AutozonerGH
         /// </summary>
         public NodeAddress NodeAt(int i)
         {
-            return m_nodes[i];
+            return new NodeAddress(i, m_vertexEdges[i].Count);
         }
 
         /// <summary>
@@ -133,55 +91,85 @@ namespace AutozonerGH
             return m_curves[i];
         }
 
-        internal int NodeEdgeAt(int index)
+        internal int VertexEdgeAt(int vertex, int j)
         {
-            return m_nodeEdges[index];
+            return m_vertexEdges[vertex][j];
         }
 
-        private int FindOrAddVertex(Point3d point, Dictionary<(long, long, long), List<int>> cells, double cellSize)
+        private int VertexOf(Point3d point)
         {
-            long cx = (long)Math.Floor(point.X / cellSize);
-            long cy = (long)Math.Floor(point.Y / cellSize);
-            long cz = (long)Math.Floor(point.Z / cellSize);
             int nearest = -1;
-            double nearestDistance = double.PositiveInfinity;
-            for (long x = cx - 1; x <= cx + 1; x++)
+            for (int v = 0; v < m_vertices.Count; v++)
             {
-                for (long y = cy - 1; y <= cy + 1; y++)
+                double distance = point.DistanceTo(m_vertices[v]);
+                if (distance <= m_tolerance && (nearest < 0 || distance < point.DistanceTo(m_vertices[nearest])))
                 {
-                    for (long z = cz - 1; z <= cz + 1; z++)
-                    {
-                        List<int> cell;
-                        if (!cells.TryGetValue((x, y, z), out cell))
-                        {
-                            continue;
-                        }
-                        foreach (int v in cell)
-                        {
-                            double distance = point.DistanceTo(m_vertices[v]);
-                            if (distance <= m_tolerance && distance < nearestDistance)
-                            {
-                                nearest = v;
-                                nearestDistance = distance;
-                            }
-                        }
-                    }
+                    nearest = v;
                 }
             }
             if (nearest >= 0)
             {
                 return nearest;
             }
-
             m_vertices.Add(point);
-            List<int> own;
-            if (!cells.TryGetValue((cx, cy, cz), out own))
-            {
-                own = new List<int>();
-                cells.Add((cx, cy, cz), own);
-            }
-            own.Add(m_vertices.Count - 1);
+            m_vertexEdges.Add(new List<int>());
             return m_vertices.Count - 1;
+        }
+    }
+
+    /// <summary>
+    /// A vertex of a CurvesTopology, giving the edges that meet there.
+    /// </summary>
+    public struct NodeAddress
+    {
+        private readonly int m_vertex;
+        private readonly int m_count;
+
+        internal NodeAddress(int vertex, int count)
+        {
+            m_vertex = vertex;
+            m_count = count;
+        }
+
+        /// <summary>
+        /// How many edges meet at the vertex. A curve with both ends at this vertex counts twice.
+        /// </summary>
+        public int EdgeCount
+        {
+            get { return m_count; }
+        }
+
+        /// <summary>
+        /// The index of the vertex's j-th edge, from 0 to EdgeCount - 1, in the topology that
+        /// gave this address.
+        /// </summary>
+        public int EdgeIndexAt(int j, CurvesTopology top)
+        {
+            return top.VertexEdgeAt(m_vertex, j);
+        }
+    }
+
+    /// <summary>
+    /// An edge of a CurvesTopology as its two vertex indices: A at the start of its curve and B at
+    /// the end. A curve whose two ends are one vertex has A equal to B.
+    /// </summary>
+    public struct EdgeAddress
+    {
+        public readonly int A;
+        public readonly int B;
+
+        internal EdgeAddress(int a, int b)
+        {
+            A = a;
+            B = b;
+        }
+
+        /// <summary>
+        /// The vertex at the other end from v, one of the edge's two vertices.
+        /// </summary>
+        public int OtherVertex(int v)
+        {
+            return v == A ? B : A;
         }
     }
 }

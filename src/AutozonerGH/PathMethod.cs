@@ -20,18 +20,6 @@ namespace AutozonerGH
         /// </summary>
         protected PathMethod(CurvesTopology top, IList<double> dist)
         {
-            if (top == null)
-            {
-                throw new ArgumentNullException("top");
-            }
-            if (dist == null)
-            {
-                throw new ArgumentNullException("dist");
-            }
-            if (dist.Count != top.EdgeLength)
-            {
-                throw new ArgumentException("There must be one cost per edge: " + top.EdgeLength + ", not " + dist.Count + ".", "dist");
-            }
             m_top = top;
             m_dist = dist;
         }
@@ -59,8 +47,7 @@ namespace AutozonerGH
         }
 
         /// <summary>
-        /// The vertex of open with the least score in f, the first one met on a tie. Throws when
-        /// open is empty.
+        /// The vertex of open with the least score in f, the first one met on a tie.
         /// </summary>
         protected static int FindMinimumScoreAmongOpen(IEnumerable<int> open, IList<double> f)
         {
@@ -73,10 +60,6 @@ namespace AutozonerGH
                     best = v;
                     bestScore = f[v];
                 }
-            }
-            if (best < 0)
-            {
-                throw new ArgumentException("There is no open vertex.", "open");
             }
             return best;
         }
@@ -92,10 +75,6 @@ namespace AutozonerGH
             List<int> walk = new List<int>();
             for (int v = to; v != -1; v = cameFrom[v])
             {
-                if (walk.Count == cameFrom.Length)
-                {
-                    throw new ArgumentException("cameFrom goes round in a loop.", "cameFrom");
-                }
                 walk.Add(v);
             }
             walk.Reverse();
@@ -119,12 +98,7 @@ namespace AutozonerGH
 
             // Two ends at one vertex each lie within tolerance of the vertex's point, so within
             // twice the tolerance of each other.
-            Curve[] joined = Curve.JoinCurves(curves, 2 * m_top.Tolerance);
-            if (joined == null || joined.Length != 1)
-            {
-                throw new InvalidOperationException("The curves of the walk do not join into one curve.");
-            }
-            Curve path = joined[0];
+            Curve path = Curve.JoinCurves(curves, 2 * m_top.Tolerance)[0];
             Point3d start = m_top.VertexAt(nodes[0]);
             if (path.PointAtEnd.DistanceTo(start) < path.PointAtStart.DistanceTo(start))
             {
@@ -144,10 +118,6 @@ namespace AutozonerGH
                 {
                     cheapest = edge;
                 }
-            }
-            if (cheapest < 0)
-            {
-                throw new ArgumentException("cameFrom steps from vertex " + a + " to vertex " + b + ", which no edge joins.", "cameFrom");
             }
             return cheapest;
         }

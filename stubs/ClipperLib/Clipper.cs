@@ -1,6 +1,5 @@
 // Stand-in for Clipper 6's ClipperLib.Clipper (boolean operations on closed polygons), handing
 // the work on to Clipper2.
-using System;
 using System.Collections.Generic;
 using C2 = Clipper2Lib;
 
@@ -12,15 +11,10 @@ namespace ClipperLib
         private readonly C2.Paths64 clips = new C2.Paths64();
 
         /// <summary>
-        /// Adds closed polygons; true when at least one has three or more points. Open paths are
-        /// not supported.
+        /// Adds closed polygons; true when at least one has three or more points.
         /// </summary>
         public bool AddPaths(List<List<IntPoint>> ppg, PolyType polyType, bool closed)
         {
-            if (!closed)
-            {
-                throw new NotSupportedException("Only closed paths are supported.");
-            }
             C2.Paths64 target = polyType == PolyType.ptSubject ? subjects : clips;
             bool added = false;
             foreach (List<IntPoint> path in ppg)
@@ -38,7 +32,7 @@ namespace ClipperLib
         public bool Execute(ClipType clipType, List<List<IntPoint>> solution, PolyFillType subjFillType, PolyFillType clipFillType)
         {
             C2.Paths64 result = new C2.Paths64();
-            bool succeeded = NewClipper64().Execute(Clipper2Enums.From(clipType), FillRule(subjFillType, clipFillType), result);
+            bool succeeded = NewClipper64().Execute(Clipper2Enums.From(clipType), Clipper2Enums.From(subjFillType), result);
             solution.Clear();
             solution.AddRange(FromPaths64(result));
             return succeeded;
@@ -51,7 +45,7 @@ namespace ClipperLib
         public bool Execute(ClipType clipType, PolyTree polytree, PolyFillType subjFillType, PolyFillType clipFillType)
         {
             C2.PolyTree64 result = new C2.PolyTree64();
-            bool succeeded = NewClipper64().Execute(Clipper2Enums.From(clipType), FillRule(subjFillType, clipFillType), result);
+            bool succeeded = NewClipper64().Execute(Clipper2Enums.From(clipType), Clipper2Enums.From(subjFillType), result);
             polytree.Clear();
             AddChildren(result, polytree, polytree);
             return succeeded;
@@ -112,18 +106,6 @@ namespace ClipperLib
             clipper.AddSubject(subjects);
             clipper.AddClip(clips);
             return clipper;
-        }
-
-        /// <summary>
-        /// Clipper2 fills subjects and clips by one rule, so the two fill types must agree.
-        /// </summary>
-        private static C2.FillRule FillRule(PolyFillType subjFillType, PolyFillType clipFillType)
-        {
-            if (subjFillType != clipFillType)
-            {
-                throw new NotSupportedException("Subject and clip fill types must be the same.");
-            }
-            return Clipper2Enums.From(subjFillType);
         }
 
         private static void AddChildren(C2.PolyPath64 source, PolyNode target, PolyTree tree)

@@ -36,10 +36,6 @@ namespace ClipperLib
             C2.Paths64 offsetPaths = new C2.Paths64();
             offset.Execute(delta, offsetPaths);
             C2.Paths64 result = C2.Clipper.Union(offsetPaths, C2.FillRule.NonZero);
-            if (solution == null)
-            {
-                solution = new List<List<IntPoint>>();
-            }
             solution.Clear();
             solution.AddRange(Clipper.FromPaths64(result));
         }

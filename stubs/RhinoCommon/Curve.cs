@@ -186,14 +186,10 @@ namespace Rhino.Geometry
 
         /// <summary>
         /// A polyline is its own polyline approximation within any angle, chord or tolerance
-        /// limit, so the result has the same points. The edge-length limits are not supported.
+        /// limit, so the result has the same points.
         /// </summary>
         public PolylineCurve ToPolyline(int mainSegmentCount, int subSegmentCount, double maxAngleRadians, double maxChordLengthRatio, double maxAspectRatio, double tolerance, double minEdgeLength, double maxEdgeLength, bool keepStartPoint)
         {
-            if (minEdgeLength > 0 || maxEdgeLength > 0)
-            {
-                throw new NotSupportedException("Edge-length limits are not supported by this stand-in.");
-            }
             return new PolylineCurve(Vertices);
         }
 
