@@ -58,9 +58,12 @@ namespace ixrovia
         /// </summary>
         public double getDistance(Segment o)
         {
+            // Determinants within rounding of zero count as zero, so collinear segments are
+            // measured by their ends.
+            double zero = 1e-12 * len() * o.len();
             double d1 = Vector.det3(s, e, o.s), d2 = Vector.det3(s, e, o.e);
             double d3 = Vector.det3(o.s, o.e, s), d4 = Vector.det3(o.s, o.e, e);
-            if (((d1 > 0 && d2 < 0) || (d1 < 0 && d2 > 0)) && ((d3 > 0 && d4 < 0) || (d3 < 0 && d4 > 0)))
+            if (((d1 > zero && d2 < -zero) || (d1 < -zero && d2 > zero)) && ((d3 > zero && d4 < -zero) || (d3 < -zero && d4 > zero)))
                 return 0.0;
             return Math.Min(Math.Min(getDistance(o.s), getDistance(o.e)),
                 Math.Min(o.getDistance(s), o.getDistance(e)));

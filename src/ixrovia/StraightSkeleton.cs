@@ -45,6 +45,8 @@ namespace ixrovia
         // Points resolved at doneTime; nothing more happens there at that time.
         private List<Vector> doneAt;
         private double doneTime;
+        // The time of the last event.
+        private double now;
 
         /// <summary>
         /// Keep the input and build the initial wavefront.
@@ -274,7 +276,7 @@ namespace ixrovia
             KineticSLGraph wf = buildWavefront();
             arcs = new List<Segment>();
             doneAt = new List<Vector>();
-            doneTime = 0.0;
+            doneTime = now = 0.0;
             // Nothing happens at the input vertices at the start.
             foreach (uint v in input.getVertexSet())
                 doneAt.Add(input.getVertexPos(v));
@@ -294,6 +296,7 @@ namespace ixrovia
                     doneAt.Clear();
                     doneTime = t;
                 }
+                now = t;
                 Logger.Mcg.log(Logger.Loglevel.LL_DEBUG, string.Format("Wavefront event at {0}, time {1}.\n", x, t));
                 resolve(wf, x, t, seeds, split, new List<End>());
             }
@@ -321,8 +324,12 @@ namespace ixrovia
                 if (shrink >= -1e-12)
                     continue;
                 double te = -dot(b.start - a.start, dir) / shrink;
+                if (te < now - tol)
+                    continue;
+                // An event found a little in the past (by rounding) happens now.
+                te = Math.Max(te, now);
                 Vector xe = 0.5 * (wf.getVertexPos(ed.s, te) + wf.getVertexPos(ed.d, te));
-                if (te < doneTime - tol || te >= t || isDone(xe, te))
+                if (te >= t || isDone(xe, te))
                     continue;
                 t = te;
                 x = xe;
@@ -354,7 +361,10 @@ namespace ixrovia
                     if (rate >= -1e-12)
                         continue;
                     double ts = -(dot(n, vel.start) - dot(n, wf.getVertex(ed.s).vel.start)) / rate;
-                    if (ts < doneTime - tol || ts >= t || ts > limit)
+                    if (ts < now - tol || ts > limit)
+                        continue;
+                    ts = Math.Max(ts, now);
+                    if (ts >= t)
                         continue;
                     Vector xs = wf.getVertexPos(v, ts), a = wf.getVertexPos(ed.s, ts);
                     double along_ = dot(xs - a, along(n));
@@ -379,6 +389,8 @@ namespace ixrovia
             foreach (uint v in wf.getVertexSet())
                 if ((wf.getVertexPos(v, t) - x).len() <= tol)
                     gathered.Add(v);
+            // An end handed in whose far vertex is here too has been swept with the rest.
+            ends.RemoveAll(end => gathered.Contains(end.v));
             foreach (uint g in gathered)
             {
                 foreach (uint e in wf.getIncidentEdges(g))
@@ -448,7 +460,7 @@ namespace ixrovia
         }
 
         // A vertex between two edges that lie on one another: the sliver between them is swept at
-        // once, up to the nearer of the two far vertices, where the remaining edge goes on.
+        // once, up to the nearer of the two far vertices, where the longer edge goes on.
         private void zip(KineticSLGraph wf, uint y, double t)
         {
             KineticSLGraph.Edge ein = wf.getEdge(incidentEdge(wf, y, false));
@@ -458,12 +470,7 @@ namespace ixrovia
             Vector x = ((WfVertex)wf.getVertex(y).data).birth;
             Vector pp = wf.getVertexPos(p, t), qp = wf.getVertexPos(q, t);
             double dp = (pp - x).len(), dq = (qp - x).len();
-            if (Math.Abs(dp - dq) <= tol)
-            {
-                kill(wf, y, pp);
-                resolve(wf, pp, t, new List<uint> { p, q }, 0, new List<End>());
-            }
-            else if (dp < dq)
+            if (dp <= dq)
             {
                 kill(wf, y, pp);
                 resolve(wf, pp, t, new List<uint> { p }, 0, new List<End> { new End { v = q, n = nOut, outgoing = true } });
