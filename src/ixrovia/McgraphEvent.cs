@@ -96,6 +96,8 @@ namespace ixrovia
                     continue;
                 Motorcycle omc = mcg.mcs[(int)other];
                 double t = mc.getHitTime(omc.getTrace(), tol);
+                if (double.IsNaN(t))
+                    t = mc.getHeadOnTime(omc, tol);
                 if (!(t > mc.getStarttime() + zero && t >= time - zero))
                     continue;
                 Vector place = mc.getPosAt(t);

@@ -120,6 +120,19 @@ namespace ixrovia
         /// The time at which its line meets the segment, within tol of the segment's ends; NaN
         /// when the two are parallel or the line passes the segment by.
         /// </summary>
+        /// <summary>
+        /// The time at which it meets the other motorcycle coming head-on along its line (within
+        /// tol); NaN when the two do not drive toward each other on one line.
+        /// </summary>
+        internal double getHeadOnTime(Motorcycle other, double tol)
+        {
+            Vector d = speed.dir, e = other.speed.dir, w = other.speed.start - speed.start;
+            if (d.x * e.x + d.y * e.y >= 0.0 || Math.Abs(d.x * w.y - d.y * w.x) > tol * d.len())
+                return double.NaN;
+            double along = (w.x * d.x + w.y * d.y) / d.len();
+            return (along + starttime * d.len() + other.starttime * e.len()) / (d.len() + e.len());
+        }
+
         internal double getHitTime(Segment seg, double tol)
         {
             Vector d = speed.dir, e = seg.getDir(), w = seg.getStart() - speed.start;

@@ -116,7 +116,8 @@ namespace AutozonerGH.Tests
             Assert.Equal("", log.ToString());
         }
 
-        // Motorcycles and a wall, launched by the test: one drives along y = 0, three cross it.
+        // Motorcycles and a wall, launched by the test: one drives along y = 0, three cross it;
+        // above the wall two meet head-on.
         private class Crossing : Mcgraph
         {
             public Crossing() : base(new Rect(-20, 20, -20, 20), 16) { }
@@ -128,6 +129,8 @@ namespace AutozonerGH.Tests
                 launchMotorcycle(new Vector(0, 1), new Vector(-5, -8), 0);
                 launchMotorcycle(new Vector(0, 1), new Vector(0, -10), 0);
                 launchMotorcycle(new Vector(0, 1), new Vector(5, -20), 0);
+                launchMotorcycle(new Vector(1, 0), new Vector(-12, 15), 0);
+                launchMotorcycle(new Vector(-2, 0), new Vector(12, 15), 0);
             }
 
             protected override Tuple<bool, Vector> handleHigherDegreeCrash(List<uint> affected, Vector place)
@@ -146,11 +149,11 @@ namespace AutozonerGH.Tests
 
             // The second reaches y = 0 after the first passed; the first and the third come to
             // (0,0) at once; the first's trace ends there, so the fourth drives on to the wall.
-            Assert.Equal(new[] { "0,0", "-5,0", "0,0", "5,10" }, mcs.Select(m => Key(m.getTrace().getEnd())));
-            Assert.Equal(new[] { true, true, true, false }, mcs.Select(m => m.isCrashedIntoMc()));
+            Assert.Equal(new[] { "0,0", "-5,0", "0,0", "5,10", "-4,15", "-4,15" }, mcs.Select(m => Key(m.getTrace().getEnd())));
+            Assert.Equal(new[] { true, true, true, false, true, true }, mcs.Select(m => m.isCrashedIntoMc()));
             Assert.True(mcs[3].isCrashedIntoWall());
-            Assert.Equal(new uint[] { 2, 0, 0, 0 }, mcs.Select(m => m.getTargetIdx()));
-            Assert.Equal(new[] { 10.0, 8, 10, 30 }, mcs.Select(m => Math.Round(m.getCrashtime(), 9)));
+            Assert.Equal(new uint[] { 2, 0, 0, 0, 5, 4 }, mcs.Select(m => m.getTargetIdx()));
+            Assert.Equal(new[] { 10.0, 8, 10, 30, 8, 8 }, mcs.Select(m => Math.Round(m.getCrashtime(), 9)));
         }
     }
 }
