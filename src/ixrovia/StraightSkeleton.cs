@@ -367,8 +367,8 @@ namespace ixrovia
                     if (ts >= t)
                         continue;
                     Vector xs = wf.getVertexPos(v, ts), a = wf.getVertexPos(ed.s, ts);
-                    double along_ = dot(xs - a, along(n));
-                    if (along_ < -tol || along_ > dot(wf.getVertexPos(ed.d, ts) - a, along(n)) + tol || isDone(xs, ts))
+                    double s = dot(xs - a, along(n));
+                    if (s < -tol || s > dot(wf.getVertexPos(ed.d, ts) - a, along(n)) + tol || isDone(xs, ts))
                         continue;
                     t = ts;
                     x = xs;
