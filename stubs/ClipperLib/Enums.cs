@@ -1,6 +1,5 @@
 // Stand-in for Clipper 6's enums PolyType, ClipType, PolyFillType, JoinType and EndType, with
 // the members the plug-in uses, and their Clipper2 counterparts.
-using System;
 using C2 = Clipper2Lib;
 
 namespace ClipperLib
@@ -32,52 +31,29 @@ namespace ClipperLib
         etClosedPolygon
     }
 
+    /// <summary>
+    /// The Clipper2 value of each member above.
+    /// </summary>
     internal static class Clipper2Enums
     {
         internal static C2.ClipType From(ClipType clipType)
         {
-            switch (clipType)
-            {
-                case ClipType.ctDifference:
-                    return C2.ClipType.Difference;
-                default:
-                    throw new ArgumentOutOfRangeException("clipType");
-            }
+            return C2.ClipType.Difference;
         }
 
         internal static C2.FillRule From(PolyFillType fillType)
         {
-            switch (fillType)
-            {
-                case PolyFillType.pftEvenOdd:
-                    return C2.FillRule.EvenOdd;
-                default:
-                    throw new ArgumentOutOfRangeException("fillType");
-            }
+            return C2.FillRule.EvenOdd;
         }
 
         internal static C2.JoinType From(JoinType joinType)
         {
-            switch (joinType)
-            {
-                case JoinType.jtSquare:
-                    return C2.JoinType.Square;
-                case JoinType.jtMiter:
-                    return C2.JoinType.Miter;
-                default:
-                    throw new ArgumentOutOfRangeException("joinType");
-            }
+            return joinType == JoinType.jtSquare ? C2.JoinType.Square : C2.JoinType.Miter;
         }
 
         internal static C2.EndType From(EndType endType)
         {
-            switch (endType)
-            {
-                case EndType.etClosedPolygon:
-                    return C2.EndType.Polygon;
-                default:
-                    throw new ArgumentOutOfRangeException("endType");
-            }
+            return C2.EndType.Polygon;
         }
     }
 }
