@@ -161,13 +161,12 @@ namespace AutozonerGH
         private static double OutlineDistance(Point3d Point, List<Polyline> Outlines)
         {
             double Best = double.PositiveInfinity;
+            ixrovia.Vector At = new ixrovia.Vector(Point.X, Point.Y);
             foreach (Polyline Outline in Outlines)
                 for (int i = 0; i + 1 < Outline.Count; i++)
                 {
-                    Point3d a = Outline[i], b = Outline[i + 1];
-                    double dx = b.X - a.X, dy = b.Y - a.Y, Length2 = dx * dx + dy * dy;
-                    double t = Length2 > 0 ? Math.Max(0, Math.Min(1, ((Point.X - a.X) * dx + (Point.Y - a.Y) * dy) / Length2)) : 0;
-                    Best = Math.Min(Best, Math.Sqrt(Math.Pow(Point.X - a.X - t * dx, 2) + Math.Pow(Point.Y - a.Y - t * dy, 2)));
+                    ixrovia.Segment Edge = new ixrovia.Segment(new ixrovia.Vector(Outline[i].X, Outline[i].Y), new ixrovia.Vector(Outline[i + 1].X, Outline[i + 1].Y));
+                    Best = Math.Min(Best, Edge.getDistance(At));
                 }
             return Best;
         }
