@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
 using Rhino.Geometry;
 using Xunit;
 using static AutozonerGH.Tests.Shapes;
@@ -71,6 +73,22 @@ namespace AutozonerGH.Tests
 
             outputs = Run(new RoofComponent(), new object[] { Rectangle }, new object[] { 6.0 });
             Assert.Equal(6, outputs[2].SelectMany(r => r).Max(p => p.Z));
+        }
+
+        [Fact]
+        public void SimplifyPolylineKeepsThePointsBeyondTheTolerance()
+        {
+            Curve wave = new PolylineCurve(new[] { 0, 5, 10, 15, 20, 25, 30 }.Zip(new[] { 0, 0.3, 0, 2, 0, 0.1, 0 }, (x, y) => new Point3d(x, y, 0)));
+            List<List<Polyline>> outputs = Run(new SimplifyPolylineComponent(), new object[] { wave }, new object[] { 0.5 });
+
+            Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(15, 2, 0), new Point3d(20, 0, 0), new Point3d(30, 0, 0) }, outputs[0].Single());
+
+            var component = new SimplifyPolylineComponent();
+            component.Params.Input[0].AddVolatileDataList(new GH_Path(0), new object[] { wave });
+            component.Params.Input[1].AddVolatileDataList(new GH_Path(0), new object[] { 0.0 });
+            component.ComputeData();
+            Assert.Equal(new[] { "Invalid tolerance" }, component.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+            Assert.Empty(component.Params.Output[0].VolatileData);
         }
     }
 }
