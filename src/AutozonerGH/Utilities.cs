@@ -138,19 +138,17 @@ namespace AutozonerGH
         /// </summary>
         public static List<Polyline> RoofSkelHeight(List<Polyline> Regions, List<Polyline> Outlines, double Height)
         {
-            double MaxDistance = 0;
-            foreach (Polyline Region in Regions)
-                foreach (Point3d Point in Region)
-                    MaxDistance = Math.Max(MaxDistance, OutlineDistance(Point, Outlines));
+            List<List<double>> Distances = Regions.Select(Region => Region.Select(Point => OutlineDistance(Point, Outlines)).ToList()).ToList();
+            double MaxDistance = Distances.SelectMany(d => d).DefaultIfEmpty(0).Max();
 
             List<Polyline> Roof = new List<Polyline>();
-            foreach (Polyline Region in Regions)
+            for (int r = 0; r < Regions.Count; r++)
             {
                 Polyline Lifted = new Polyline();
-                foreach (Point3d Point in Region)
+                for (int i = 0; i < Regions[r].Count; i++)
                 {
-                    double Lift = MaxDistance > 0 ? Height * OutlineDistance(Point, Outlines) / MaxDistance : 0;
-                    Lifted.Add(new Point3d(Point.X, Point.Y, Point.Z + Lift));
+                    double Lift = MaxDistance > 0 ? Height * Distances[r][i] / MaxDistance : 0;
+                    Lifted.Add(new Point3d(Regions[r][i].X, Regions[r][i].Y, Regions[r][i].Z + Lift));
                 }
                 Roof.Add(Lifted);
             }
