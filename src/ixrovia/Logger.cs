@@ -46,16 +46,22 @@ namespace ixrovia
         public void startTiming(string name)
         {
             Stopwatch w;
-            if (!watches.TryGetValue(name, out w))
-                watches[name] = w = new Stopwatch();
+            lock (watches)
+            {
+                if (!watches.TryGetValue(name, out w))
+                    watches[name] = w = new Stopwatch();
+            }
             w.Start();
         }
 
         public void stopTiming(string name)
         {
             Stopwatch w;
-            if (!watches.TryGetValue(name, out w))
-                return;
+            lock (watches)
+            {
+                if (!watches.TryGetValue(name, out w))
+                    return;
+            }
             w.Stop();
             Logger.Mcg.log(Logger.Loglevel.LL_INFO, string.Format("Timing {0}: {1} s\n", name, w.Elapsed.TotalSeconds));
         }
