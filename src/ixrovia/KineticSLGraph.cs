@@ -1125,8 +1125,8 @@ public class KineticSLGraph
             eins.dCW = getCWEdge(e, s);
             setCWEdge(eins.dCCW, s, ei);
             setCCWEdge(eins.dCW, s, ei);
-            getVertex(s).inEdge = ei;
         }
+        getVertex(s).inEdge = ei;
 
         // Remove e from v's ring by joining its neighbours. If e was v's only edge, v becomes
         // isolated.
@@ -1565,7 +1565,7 @@ public class KineticSLGraph
 
         var dfsStack = new Stack<Tuple<uint, uint>>();
 
-        while (notVisByDFS.Count > 0)
+        while (notVisByDFS.Count > 0 || dfsStack.Count > 0)
         {
             if (dfsStack.Count == 0)
             {

@@ -355,7 +355,7 @@ namespace ixrovia
                     if (!mcs[(int)mcidx].isCrashed()) continue;
                     Segment s = mcs[(int)mcidx].getTrace();
                     double tracelen = (s.getEnd() - s.getStart()).len();
-                    double err = tracelen - tracelensum / mcs.Count;
+                    double err = tracelen - tracelensum / (mcs.Count - noEscaped);
 
                     var += err * err;
                 }

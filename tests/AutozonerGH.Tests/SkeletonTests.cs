@@ -42,6 +42,19 @@ namespace AutozonerGH.Tests
             KineticSLGraph chain = Graph(false, new double[] { 0, 0, 5, 0, 5, 5 });
             Assert.Equal(2u, chain.getNoEdges());
             Assert.Equal(2, chain.getVertexSet().Count(chain.isVertexTerminal));
+
+            // The square is a cycle; the chain and the two apart are trees.
+            Assert.False(square.isTopologicalWood());
+            Assert.Equal(Tuple.Create(true, 1u), chain.getTopologicalInfo());
+            KineticSLGraph apart = Graph(false, new double[] { 0, 0, 5, 0 }, new double[] { 0, 5, 5, 5 });
+            Assert.Equal(Tuple.Create(true, 2u), apart.getTopologicalInfo());
+
+            // Repotting the chain's first edge from (5,0) to a new vertex: (0,0), which keeps only
+            // the new edge, walks its ring from it.
+            uint end = chain.getVertexSet().Single(v => Key(chain.getVertexPos(v)) == "0,0");
+            uint first = chain.getIncidentEdges(end).Single();
+            uint repotted = chain.repotEdge(first, chain.getOppositeVertex(first, end), chain.addVertex(new Vector(-5, 0)));
+            Assert.Equal(new[] { repotted }, chain.getIncidentEdges(end));
         }
 
         [Fact]
@@ -101,23 +114,31 @@ namespace AutozonerGH.Tests
             Assert.Equal("4,0", Key(inner.getTrace().getEnd()));
             Assert.Equal(8, inner.getCrashtime(), 9);
 
+            Assert.Equal("", Logged(Logger.Loglevel.LL_WARNING, () => { mcg.doPostChecks(false); mcg.printStatistics(); }));
+        }
+
+        // What the skeleton library logs at the level while the action runs; other tests'
+        // skeletons may log meanwhile.
+        private static string Logged(Logger.Loglevel level, Action action)
+        {
             TextWriter stderr = Console.Error;
             var log = new StringWriter();
-            Console.SetError(log);
+            Console.SetError(TextWriter.Synchronized(log));
+            Logger.Mcg.level = level;
             try
             {
-                mcg.doPostChecks(false);
-                mcg.printStatistics();
+                action();
             }
             finally
             {
+                Logger.Mcg.level = Logger.Loglevel.LL_WARNING;
                 Console.SetError(stderr);
             }
-            Assert.Equal("", log.ToString());
+            return log.ToString();
         }
 
         // Motorcycles and a wall, launched by the test: one drives along y = 0, three cross it;
-        // above the wall two meet head-on.
+        // above the wall two meet head-on; the last escapes.
         private class Crossing : Mcgraph
         {
             public Crossing() : base(new Rect(-20, 20, -20, 20), 16) { }
@@ -131,6 +152,7 @@ namespace AutozonerGH.Tests
                 launchMotorcycle(new Vector(0, 1), new Vector(5, -20), 0);
                 launchMotorcycle(new Vector(1, 0), new Vector(-12, 15), 0);
                 launchMotorcycle(new Vector(-2, 0), new Vector(12, 15), 0);
+                launchMotorcycle(new Vector(0, -1), new Vector(15, -15), 0);
             }
 
             protected override Tuple<bool, Vector> handleHigherDegreeCrash(List<uint> affected, Vector place)
@@ -149,11 +171,16 @@ namespace AutozonerGH.Tests
 
             // The second reaches y = 0 after the first passed; the first and the third come to
             // (0,0) at once; the first's trace ends there, so the fourth drives on to the wall.
-            Assert.Equal(new[] { "0,0", "-5,0", "0,0", "5,10", "-4,15", "-4,15" }, mcs.Select(m => Key(m.getTrace().getEnd())));
-            Assert.Equal(new[] { true, true, true, false, true, true }, mcs.Select(m => m.isCrashedIntoMc()));
+            Assert.Equal(new[] { "0,0", "-5,0", "0,0", "5,10", "-4,15", "-4,15" }, mcs.Take(6).Select(m => Key(m.getTrace().getEnd())));
+            Assert.Equal(new[] { true, true, true, false, true, true, false }, mcs.Select(m => m.isCrashedIntoMc()));
             Assert.True(mcs[3].isCrashedIntoWall());
-            Assert.Equal(new uint[] { 2, 0, 0, 0, 5, 4 }, mcs.Select(m => m.getTargetIdx()));
-            Assert.Equal(new[] { 10.0, 8, 10, 30, 8, 8 }, mcs.Select(m => Math.Round(m.getCrashtime(), 9)));
+            Assert.False(mcs[6].isCrashed());
+            Assert.Equal(new uint[] { 2, 0, 0, 0, 5, 4 }, mcs.Take(6).Select(m => m.getTargetIdx()));
+            Assert.Equal(new[] { 10.0, 8, 10, 30, 8, 8 }, mcs.Take(6).Select(m => Math.Round(m.getCrashtime(), 9)));
+
+            // The crashed traces are 10, 8, 10, 30, 8 and 16 long: mean 41/3, variance 218/3.
+            string variance = Logged(Logger.Loglevel.LL_INFO, mcg.printStatistics).Split('\n').Single(l => l.Contains("Trace length variance:")).Split(':')[1];
+            Assert.Equal(218.0 / 3, double.Parse(variance), 9);
         }
     }
 }
