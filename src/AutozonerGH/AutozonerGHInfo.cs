@@ -1,6 +1,8 @@
 using System;
 using Grasshopper.Kernel;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("AutozonerGH.Tests")]
+
 namespace AutozonerGH
 {
     /// <summary>

@@ -100,7 +100,7 @@ namespace AutozonerGH
         public void MinAngleDetect(LineCurve SelectedLine, ref List<LineCurve> Regions)
         {
             LineCurve MinAngleLine = new LineCurve();
-            // Angles are used as keys, so two candidates at exactly the same angle make Add throw.
+            // Angles are used as keys; of two candidates at exactly the same angle the later is kept.
             var AngContainer = new Dictionary<double, LineCurve>();
             List<double> angList = new List<double>();
             double angle360 = 2 * Math.PI;
@@ -111,7 +111,7 @@ namespace AutozonerGH
             {
                 double angle = VectorAngle(SelectedLine, lc);
                 angList.Add(angle);
-                AngContainer.Add(angle, lc);
+                AngContainer[angle] = lc;
             }
             minAngle = angList.Min();
             MinAngleLine = AngContainer[minAngle];

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Rhino;
 using Rhino.Geometry;
 using ClipperLib;
@@ -19,8 +20,9 @@ namespace AutozonerGH
         {
             List<Polyline> SkeletonPL = CallIxroVia.RunStraightSkeleton(FootPrintPl);
             // Square joins, miter limit 2. A negative delta of 6 shrinks counterclockwise outlines
-            // inward.
-            List<Polyline> OffsetPL = Offset.PerimeterOffsetting(2, -6, true, FootPrintPl);
+            // inward; each shrunk outline is taken edge by edge.
+            List<Polyline> OffsetPL = Offset.PerimeterOffsetting(2, -6, true, FootPrintPl)
+                .SelectMany(Outline => Enumerable.Range(0, Outline.Count - 1).Select(i => new Polyline(new[] { Outline[i], Outline[i + 1] }))).ToList();
 
             List<Polyline> contourEdges = new List<Polyline>();
             foreach (Polyline skelPL in SkeletonPL)
@@ -47,19 +49,19 @@ namespace AutozonerGH
                             //Solving the Line Intersection Linear System
                             Point3d DummyIntersectPL = new Point3d();
                             DummyIntersectPL.X = (b_ofst * c_sk - b_sk * c_ofst) / det;
-                            DummyIntersectPL.Y = (a_sk * c_ofst - a_ofst * c_sk) / det;
+                            DummyIntersectPL.Y = (a_ofst * c_sk - a_sk * c_ofst) / det;
                             // The split point takes the offset edge's height.
                             DummyIntersectPL.Z = OffsetLine.First.Z;
                             //SplitPolyline to only keep necessary edges
                             Polyline pl = new Polyline();
                             // Each skeleton edge yields two pieces for every offset edge, so the
                             // output holds 2 × skeleton edges × offset edges polylines.
-                            pl.First = skelPL.First;
-                            pl.Last = DummyIntersectPL;
+                            pl.Add(skelPL.First);
+                            pl.Add(DummyIntersectPL);
                             contourEdges.Add(pl);
                             Polyline pl2 = new Polyline();
-                            pl2.First = DummyIntersectPL;
-                            pl2.Last = skelPL.Last;
+                            pl2.Add(DummyIntersectPL);
+                            pl2.Add(skelPL.Last);
                             contourEdges.Add(pl2);
                             
                         }

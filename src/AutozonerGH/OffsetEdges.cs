@@ -32,7 +32,7 @@ namespace AutozonerGH
             KineticSLGraph kineticSLGraph = KineticSLGraph.createFromPolychains(polychainVector, 1e-8);
             StraightSkeleton straightSkeleton = new StraightSkeleton(kineticSLGraph);
             straightSkeleton.compute();
-            straightSkeleton.computeOffsetCurve(kineticSLGraph, 6);
+            straightSkeleton.computeOffsetCurve(kineticSLGraph, offset);
 
             List<Polyline> SkeletonPL = new List<Polyline>();
             foreach (uint key in kineticSLGraph.getEdgeSet())

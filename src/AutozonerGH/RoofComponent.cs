@@ -81,18 +81,21 @@ namespace AutozonerGH
                 // For a two-point skeleton edge that is its midpoint.
                 Point3d midpoint = skelPL.PointAt(0.5); //get the middle point for every lines
                 Plane CompPlane = new Plane(midpoint, Vector3d.ZAxis);
+                int Containing = 0;
                 foreach (Curve curve in FootprintCurve)
                 {
-                    // An edge is kept when its midpoint is inside an outline or on it, within the
-                    // active document's absolute tolerance.
+                    // An edge is kept once when its midpoint is inside or on an odd number of
+                    // outlines, within the active document's absolute tolerance, so edges in holes
+                    // are left out.
                     var pc = curve.Contains(midpoint, CompPlane, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
                     if (pc == PointContainment.Inside ||
                     pc == PointContainment.Coincident)
                     {
-                       ValidatedSkel.Add(skelPL);
+                       Containing++;
                                     }
                                     
                 }
+                if (Containing % 2 == 1) ValidatedSkel.Add(skelPL);
                    
             }
             

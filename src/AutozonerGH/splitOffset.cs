@@ -43,7 +43,7 @@ namespace AutozonerGH
         Vector3d p3Vec = new Vector3d(-1, 1, 0);
         // The tests use only the first point of each input polyline, and InputPolylines must be
         // non-empty.
-        double p1Len = p2Vec.Length * p0Vec.Length;
+        double p1Len = Vector3d.CrossProduct(p0Vec, p2Vec).Z;
 
         double angle90one = Vector3d.Multiply(p2Vec, p3Vec);
         double angle90two = Vector3d.Multiply(p0Vec, p3Vec);
@@ -52,8 +52,8 @@ namespace AutozonerGH
         double denominator = angle90one / angle90two;
 
         // Both ratios divide by the dot product with (-1,1,0), which is zero when the two points
-        // lie on a line of slope one, giving non-finite ratios that fail the equality.
-        if (numerator == denominator && (numerator>=0 && denominator >= 0) && denominator <= 1)
+        // lie on a line of slope one, giving non-finite ratios that fail the range test.
+        if (numerator>=0 && denominator >= 0 && denominator <= 1)
         {
           //parity is to know the base point is inside or not. if 1 intersection inside, if 2 intersection outside, then point is outside
           parity++;
@@ -79,7 +79,7 @@ namespace AutozonerGH
           Vector3d p2Vec2 = po1 - ptOne2;
           Vector3d p0Vec2 = ptTwo2 - ptOne2;
           Vector3d p3Vec2 = new Vector3d(-1, 1, 0);
-          double p1Len2 = p2Vec2.Length * p0Vec2.Length;
+          double p1Len2 = Vector3d.CrossProduct(p0Vec2, p2Vec2).Z;
           double angle90one2 = Vector3d.Multiply(p2Vec2, p3Vec2);
           double angle90two2 = Vector3d.Multiply(p0Vec2, p3Vec2);
 
@@ -87,7 +87,7 @@ namespace AutozonerGH
           double denominator2 = angle90one2 / angle90two2;
 
           //inside/outside code
-          if (numerator2 == denominator2 && (numerator2 >= 0 && denominator2 >= 0) && denominator2 <= 1)
+          if (numerator2 >= 0 && denominator2 >= 0 && denominator2 <= 1)
           {
             parity++;
           }

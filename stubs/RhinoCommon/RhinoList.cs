@@ -15,42 +15,21 @@ namespace Rhino.Collections
         }
 
         /// <summary>
-        /// Setting First on an empty list adds the item.
+        /// The item at index 0; like the indexer, it throws on an empty list.
         /// </summary>
         public T First
         {
             get { return this[0]; }
-            set
-            {
-                if (Count == 0)
-                {
-                    Add(value);
-                }
-                else
-                {
-                    this[0] = value;
-                }
-            }
+            set { this[0] = value; }
         }
 
         /// <summary>
-        /// Setting Last on a list of fewer than two items adds the item, so that setting First
-        /// and then Last on an empty list gives a two-item list.
+        /// The item at index Count - 1; like the indexer, it throws on an empty list.
         /// </summary>
         public T Last
         {
             get { return this[Count - 1]; }
-            set
-            {
-                if (Count < 2)
-                {
-                    Add(value);
-                }
-                else
-                {
-                    this[Count - 1] = value;
-                }
-            }
+            set { this[Count - 1] = value; }
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Rhino.Geometry
     {
         internal readonly double X;
         internal readonly double Y;
-        internal readonly double Z;
+        public readonly double Z;
 
         public Vector3d(double x, double y, double z)
         {
@@ -61,7 +61,7 @@ namespace Rhino.Geometry
             return Math.Acos(Math.Max(-1.0, Math.Min(1.0, cosine)));
         }
 
-        internal static Vector3d CrossProduct(Vector3d a, Vector3d b)
+        public static Vector3d CrossProduct(Vector3d a, Vector3d b)
         {
             return new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using ClipperLib;
@@ -16,13 +17,42 @@ namespace AutozonerGH.Tests
         [Fact]
         public void ExeFinderSearchesEveryPolylineOnItsOwn()
         {
-            List<Polyline> lines = new List<Polyline> { Line(0, 0, 1, 0), Line(0, 0, 0, 1), Line(1, 0, 2, 0) };
+            // (0,1) and (0,-1) lie at the same angle from the first line.
+            List<Polyline> lines = new List<Polyline> { Line(0, 0, 1, 0), Line(0, 0, 0, 1), Line(1, 0, 2, 0), Line(0, 0, 0, -1) };
 
             List<List<LineCurve>> regions = new ExeRegionFinder().ExeFinder(lines);
 
-            Assert.Equal(3, regions.Count);
-            Assert.Equal(new[] { "0,0 1,0", "0,0 0,1", "1,0 2,0" },
+            Assert.Equal(4, regions.Count);
+            Assert.Equal(new[] { "0,0 1,0", "0,0 0,1", "1,0 2,0", "0,0 0,-1" },
                 regions.Select(r => string.Join(";", r.Select(c => c.PointAtStart.X + "," + c.PointAtStart.Y + " " + c.PointAtEnd.X + "," + c.PointAtEnd.Y))));
+        }
+
+        [Fact]
+        public void IntersectionSplitsSkeletonEdgesWhereTheyMeetTheOffsetEdges()
+        {
+            // The square's skeleton is its two diagonals to the centre; shrunk by 6, it leaves the
+            // square (6,6)-(14,14).
+            List<Polyline> pieces = new Intersection().BetweenSegments(new List<Polyline> { Shapes.Closed(0, 0, 20, 0, 20, 20, 0, 20) });
+
+            Assert.Equal(2 * 4 * 4, pieces.Count);
+            Assert.All(pieces, p => Assert.Equal(2, p.Count));
+            Assert.Equal(new[] { "14,14", "14,6", "6,14", "6,6" },
+                pieces.Select(p => Math.Round(p[1].X, 6) + "," + Math.Round(p[1].Y, 6)).Where((k, i) => i % 2 == 0).Distinct().OrderBy(k => k, StringComparer.Ordinal));
+        }
+
+        [Fact]
+        public void SplitOffsetSortsOutlinesByTheirFirstPoint()
+        {
+            // The square's edges, each starting at a corner; a ray to the upper right from (4,5)
+            // crosses one edge, from (-5,2) two and from (25,5) none.
+            List<Polyline> edges = new List<Polyline> { Line(0, 0, 10, 0), Line(10, 0, 10, 10), Line(10, 10, 0, 10), Line(0, 10, 0, 0) };
+            Polyline inside = Line(4, 5, 6, 5), left = Line(-5, 2, -5, 3), right = Line(25, 5, 26, 5);
+            List<Polyline> outOffset = new List<Polyline>(), inOffset = new List<Polyline>();
+
+            splitOffset.splitOffsetCurves(new List<Polyline> { inside, left, right }, edges, ref outOffset, ref inOffset);
+
+            Assert.Equal(new[] { inside }, inOffset);
+            Assert.Equal(new[] { left, right }, outOffset);
         }
 
         [Fact]
