@@ -16,7 +16,7 @@ namespace AutozonerGH
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddCurveParameter("Floor plan outlines", "Curves", "Input curves should be in clockwise orientation, counterclockwise orientation for holes", GH_ParamAccess.list);
-            pManager.AddNumberParameter("Offset", "Offset", "Offset", GH_ParamAccess.item,Math.Abs( 6));
+            pManager.AddNumberParameter("Offset", "Offset", "Offset", GH_ParamAccess.item, 6);
         }
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {
@@ -58,7 +58,6 @@ namespace AutozonerGH
                 if (orientation == CurveOrientation.Clockwise) OutPlanCurves.Add(single);
                 if (orientation == CurveOrientation.CounterClockwise) InPlanCurves.Add(single);
 
-                TempPolyline = new Polyline();
                 if (single.TryGetPolyline(out TempPolyline))
                 {
                     // Only curves that convert exactly to polylines reach the skeleton and offset

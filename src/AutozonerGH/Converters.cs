@@ -42,8 +42,6 @@ namespace AutozonerGH
       // Clipper works on integer coordinates; points are multiplied by scale on the way in and by
       // its inverse on the way out, e.g. 1.23456 at scale 10000 becomes 12345 and returns as
       // 1.2345.
-      double Unscale = 1 / scale;
-
       List<Curve> _PolygonsList = new List<Curve>();
       for (int i = 0; i < clipperPoly.Count; i++)
       {
@@ -95,7 +93,6 @@ namespace AutozonerGH
 
     public static List<IntPoint> Curve2Clipper(Curve Outline, double scale)
     {
-      List<IntPoint> _PolygonsList = new List<IntPoint>();
       // The curve is flattened with angle tolerance 0.8 and all other limits zero before
       // conversion.
       PolylineCurve _Polyline = Outline.ToPolyline(0, 0, 0.8, 0, 0, 0, 0, 0, true);
@@ -134,8 +131,6 @@ namespace AutozonerGH
 
     public static List<Polyline> ClipperList2PolylineList(List<List<IntPoint>> clipperPoly, double scale, double Z)
     {
-      double Unscale = 1 / scale;
-
       List<Polyline> _PolygonsList = new List<Polyline>();
       for (int i = 0; i < clipperPoly.Count; i++)
       {
@@ -160,8 +155,6 @@ namespace AutozonerGH
     }
     public static DataTree<Polyline> ClipperTree2PolylineTree(PolyTree clipperTree, double scale, double Z)
     {
-      double Unscale = 1 / scale;
-
       DataTree<Polyline> _PolyTree = new DataTree<Polyline>();
       for (int i = 0; i < clipperTree.Childs.Count; i++)
       {

@@ -27,7 +27,7 @@ namespace AutozonerGH
             {
                 Candidates = new List<LineCurve>();
                 Regions = new List<LineCurve>();
-                List<LineCurve> candidateLine = FindCandidate(pl, FootPrint);
+                FindCandidate(pl, FootPrint);
                 LineCurve lc = TypeShift(pl);
                 MinAngleDetect(lc, ref Regions);
                 RegionRepository.Add(Regions);
@@ -49,16 +49,15 @@ namespace AutozonerGH
             foreach (Polyline pl in LinesGroup)
             {
                 Point3d start = SelectedLine.First;
-                Point3d finish = SelectedLine.Last;
                 if (pl.First == start) //First-First
-                { LineCurve candidate0 = new LineCurve(pl.First, pl.Last);
-                    Candidates.Add(candidate0);
+                {
+                    Candidates.Add(new LineCurve(pl.First, pl.Last));
                 }
                 // A polyline that ends at the start is reversed so every candidate points away
                 // from the shared vertex.
                 if (pl.Last == start) //Last-First
-                {LineCurve candidate1 = new LineCurve(pl.Last, pl.First);
-                    Candidates.Add(candidate1);
+                {
+                    Candidates.Add(new LineCurve(pl.Last, pl.First));
                 }
             }
             return Candidates;
@@ -90,8 +89,7 @@ namespace AutozonerGH
             Vector3d V1 = new Vector3d(L1.PointAtEnd.X - L1.PointAtStart.X,
                 L1.PointAtEnd.Y - L1.PointAtStart.Y,
                 L1.PointAtEnd.Z - L1.PointAtStart.Z);
-            double VectorAngle = Vector3d.VectorAngle(V0, V1);
-            return VectorAngle;
+            return Vector3d.VectorAngle(V0, V1);
         }
 
         /// <summary>
@@ -99,12 +97,9 @@ namespace AutozonerGH
         /// </summary>
         public void MinAngleDetect(LineCurve SelectedLine, ref List<LineCurve> Regions)
         {
-            LineCurve MinAngleLine = new LineCurve();
             // Angles are used as keys; of two candidates at exactly the same angle the later is kept.
             var AngContainer = new Dictionary<double, LineCurve>();
             List<double> angList = new List<double>();
-            double angle360 = 2 * Math.PI;
-            double minAngle = 0;
 
             // With no candidates, the Min call below throws.
             foreach (LineCurve lc in Candidates)
@@ -113,8 +108,8 @@ namespace AutozonerGH
                 angList.Add(angle);
                 AngContainer[angle] = lc;
             }
-            minAngle = angList.Min();
-            MinAngleLine = AngContainer[minAngle];
+            double minAngle = angList.Min();
+            LineCurve MinAngleLine = AngContainer[minAngle];
             if (MinAngleLine != SelectedLine)
             {
                 Regions.Add(MinAngleLine);

@@ -36,7 +36,6 @@ namespace AutozonerGH
         //util vectors
         Vector3d ptOne = new Vector3d(plSecond.First);
         Vector3d ptTwo = new Vector3d(plFirst.First);
-        Vector3d scale = new Vector3d(1, 1, 0);
 
         Vector3d p2Vec = po1 - ptOne;
         Vector3d p0Vec = ptTwo - ptOne;
@@ -68,14 +67,11 @@ namespace AutozonerGH
         {
           //common formula,line 2 is reassigned, the points were recursively calculated
 
-          Polyline plA = new Polyline();
-          Polyline plB = new Polyline();
-          plA = InputPolylines[k];
-          plB = InputPolylines[k - 1];
+          Polyline plA = InputPolylines[k];
+          Polyline plB = InputPolylines[k - 1];
 
           Vector3d ptOne2 = new Vector3d(plA.First);
           Vector3d ptTwo2 = new Vector3d(plB.First);
-          Vector3d scale2 = new Vector3d(1, 1, 0);
           Vector3d p2Vec2 = po1 - ptOne2;
           Vector3d p0Vec2 = ptTwo2 - ptOne2;
           Vector3d p3Vec2 = new Vector3d(-1, 1, 0);
