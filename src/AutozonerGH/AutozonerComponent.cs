@@ -83,45 +83,45 @@ namespace AutozonerGH
                 Point3d mid = p.PointAt(0.5);
                 Plane pln = new Plane(mid, Vector3d.ZAxis);
                 bool IsInside = false;
-                bool IsInsidePlan = false;
+                bool IsInsideHole = false;
                 foreach (Curve outside in OutPlanCurves)
                 {
-                    PointContainment CRCI = outside.Contains(mid, pln, Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
-                    if (CRCI == PointContainment.Inside | CRCI == PointContainment.Coincident)
+                    PointContainment Containment = outside.Contains(mid, pln, Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+                    if (Containment == PointContainment.Inside | Containment == PointContainment.Coincident)
                     {
                         IsInside = true;
                     }
                 }
                 foreach (Curve In in InPlanCurves)
                 {
-                    PointContainment CRCI = In.Contains(mid, pln, Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
-                    if (CRCI == PointContainment.Inside | CRCI == PointContainment.Coincident)
+                    PointContainment Containment = In.Contains(mid, pln, Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+                    if (Containment == PointContainment.Inside | Containment == PointContainment.Coincident)
                     {
-                        IsInsidePlan = true;
+                        IsInsideHole = true;
                     }
                 }
 
                 // A segment survives only when its midpoint lies in at least one outer boundary
                 // and in no hole.
-                if (!IsInsidePlan & IsInside) tempPolys.Add(p);
+                if (!IsInsideHole & IsInside) tempPolys.Add(p);
             }
 
             List<Polyline> Allbounds = Utilities.AllSkeletonRegions(tempPolys, SimpleOutlines, GH_Component.DocumentTolerance());
 
             // The offset value is passed as both miter limit and delta, so a larger offset also
             // loosens the miter limit.
-            List<Polyline> Ofsets = ClipperWrap.Offsetting(Offset, Offset, false, SimpleOutlines);
+            List<Polyline> Offsets = ClipperWrap.Offsetting(Offset, Offset, false, SimpleOutlines);
 
 
             // Each skeleton region is clipped against all shrunken outlines separately, which
             // keeps one perimeter zone per region instead of merging them.
-            List<Polyline> DifferenceOne = ClipperWrap.DifferenceOneByOne(Allbounds, Ofsets);
+            List<Polyline> DifferenceOne = ClipperWrap.DifferenceOneByOne(Allbounds, Offsets);
 
             List<Polyline> sides = ClipperWrap.InOut(SimpleOutlines);
 
             DA.SetDataList(0, sides);
             DA.SetDataList(1, DifferenceOne);
-            DA.SetDataList(2, Ofsets);
+            DA.SetDataList(2, Offsets);
             DA.SetDataList(3, Allbounds);
         }
         

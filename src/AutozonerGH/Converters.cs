@@ -18,8 +18,8 @@ namespace AutozonerGH
       {
         // Planar breps use the active document tolerance, so results depend on which document is
         // open.
-        Brep[] flowerbrp = Brep.CreatePlanarBreps(pl.ToNurbsCurve(), RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
-        brepList.AddRange(flowerbrp);
+        Brep[] floorBreps = Brep.CreatePlanarBreps(pl.ToNurbsCurve(), RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+        brepList.AddRange(floorBreps);
       }
 
       return brepList;

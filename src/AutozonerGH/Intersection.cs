@@ -47,20 +47,20 @@ namespace AutozonerGH
                             // infinite or NaN.
                             double det = a_sk * b_ofst - a_ofst * b_sk;
                             //Solving the Line Intersection Linear System
-                            Point3d DummyIntersectPL = new Point3d();
-                            DummyIntersectPL.X = (b_ofst * c_sk - b_sk * c_ofst) / det;
-                            DummyIntersectPL.Y = (a_ofst * c_sk - a_sk * c_ofst) / det;
+                            Point3d IntersectPoint = new Point3d();
+                            IntersectPoint.X = (b_ofst * c_sk - b_sk * c_ofst) / det;
+                            IntersectPoint.Y = (a_ofst * c_sk - a_sk * c_ofst) / det;
                             // The split point takes the offset edge's height.
-                            DummyIntersectPL.Z = OffsetLine.First.Z;
+                            IntersectPoint.Z = OffsetLine.First.Z;
                             //SplitPolyline to only keep necessary edges
                             Polyline pl = new Polyline();
                             // Each skeleton edge yields two pieces for every offset edge, so the
                             // output holds 2 × skeleton edges × offset edges polylines.
                             pl.Add(skelPL.First);
-                            pl.Add(DummyIntersectPL);
+                            pl.Add(IntersectPoint);
                             contourEdges.Add(pl);
                             Polyline pl2 = new Polyline();
-                            pl2.Add(DummyIntersectPL);
+                            pl2.Add(IntersectPoint);
                             pl2.Add(skelPL.Last);
                             contourEdges.Add(pl2);
                             

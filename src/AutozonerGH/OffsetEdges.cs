@@ -10,7 +10,7 @@ namespace AutozonerGH
      /// </summary>
      class OffsetEdges
     {
-        public static List<Polyline> RunStraightSkeleton2(List<Polyline> FootprintPL, double offset)
+        public static List<Polyline> RunOffsetCurve(List<Polyline> FootprintPL, double offset)
         {
             PolychainVector polychainVector = new PolychainVector();
             foreach (Polyline polyline in FootprintPL)

@@ -168,9 +168,9 @@ namespace AutozonerGH
     {
       //http://paulbourke.net/geometry/pointlineplane/
 
-      double triNofator = 0.5 * (Point1.X * Point2.Y + Point2.X * Point.Y + Point.X * Point1.Y - Point2.X * Point1.Y - Point.X * Point2.Y - Point1.X * Point.Y);
+      double signedArea = 0.5 * (Point1.X * Point2.Y + Point2.X * Point.Y + Point.X * Point1.Y - Point2.X * Point1.Y - Point.X * Point2.Y - Point1.X * Point.Y);
 
-      double triArea = System.Math.Abs(triNofator);
+      double triArea = System.Math.Abs(signedArea);
 
       double baseLen = System.Math.Sqrt(System.Math.Pow(Point1.X - Point2.X, 2) + System.Math.Pow(Point1.Y - Point2.Y, 2));
 

@@ -42,17 +42,17 @@ namespace AutozonerGH
         Vector3d p3Vec = new Vector3d(-1, 1, 0);
         // The tests use only the first point of each input polyline, and InputPolylines must be
         // non-empty.
-        double p1Len = Vector3d.CrossProduct(p0Vec, p2Vec).Z;
+        double cross = Vector3d.CrossProduct(p0Vec, p2Vec).Z;
 
         double angle90one = Vector3d.Multiply(p2Vec, p3Vec);
         double angle90two = Vector3d.Multiply(p0Vec, p3Vec);
 
-        double numerator = p1Len / angle90two;
-        double denominator = angle90one / angle90two;
+        double alongRay = cross / angle90two;
+        double alongEdge = angle90one / angle90two;
 
         // Both ratios divide by the dot product with (-1,1,0), which is zero when the two points
         // lie on a line of slope one, giving non-finite ratios that fail the range test.
-        if (numerator>=0 && denominator >= 0 && denominator <= 1)
+        if (alongRay>=0 && alongEdge >= 0 && alongEdge <= 1)
         {
           //parity is to know the base point is inside or not. if 1 intersection inside, if 2 intersection outside, then point is outside
           parity++;
@@ -75,15 +75,15 @@ namespace AutozonerGH
           Vector3d p2Vec2 = po1 - ptOne2;
           Vector3d p0Vec2 = ptTwo2 - ptOne2;
           Vector3d p3Vec2 = new Vector3d(-1, 1, 0);
-          double p1Len2 = Vector3d.CrossProduct(p0Vec2, p2Vec2).Z;
+          double cross2 = Vector3d.CrossProduct(p0Vec2, p2Vec2).Z;
           double angle90one2 = Vector3d.Multiply(p2Vec2, p3Vec2);
           double angle90two2 = Vector3d.Multiply(p0Vec2, p3Vec2);
 
-          double numerator2 = p1Len2 / angle90two2;
-          double denominator2 = angle90one2 / angle90two2;
+          double alongRay2 = cross2 / angle90two2;
+          double alongEdge2 = angle90one2 / angle90two2;
 
           //inside/outside code
-          if (numerator2 >= 0 && denominator2 >= 0 && denominator2 <= 1)
+          if (alongRay2 >= 0 && alongEdge2 >= 0 && alongEdge2 <= 1)
           {
             parity++;
           }
