@@ -151,8 +151,8 @@ public class KineticSLGraph
                 uint v1 = addVertexToKslg(ret, hash, seg.getStart(), eps);
                 uint v2 = addVertexToKslg(ret, hash, seg.getEnd(), eps);
 
-                assert(v1 != (uint)0);
-                assert(v2 != (uint)0);
+                assert(v1 != 0);
+                assert(v2 != 0);
 
                 // Repeated segments and segments whose ends snap to the same vertex are dropped,
                 // because addEdge returns 0 for them.
@@ -196,7 +196,7 @@ public class KineticSLGraph
         }
         else
         {
-            assert(v_ret != (uint)0);
+            assert(v_ret != 0);
         }
 
         return v_ret;
@@ -245,10 +245,10 @@ public class KineticSLGraph
 
         // Self-loops and duplicate edges are rejected with 0, so at most one edge joins any pair
         // of vertices.
-        if (s == d) return (uint)0;
+        if (s == d) return 0;
 
         // Check if adjacent already.
-        if (isAdjacent(s, d)) return (uint)0;
+        if (isAdjacent(s, d)) return 0;
 
         uint ei = addEdge();
         Edge e = getEdge(ei);
@@ -1441,7 +1441,7 @@ public class KineticSLGraph
             return ed1.d;
 
         assert(false);
-        return (uint)0;
+        return 0;
     }
 
     /// <summary>
@@ -1467,7 +1467,7 @@ public class KineticSLGraph
         }
 
         assert(false);
-        return (uint)0;
+        return 0;
     }
 
     /// <summary>
@@ -1481,7 +1481,7 @@ public class KineticSLGraph
     /// </returns>
     public bool isVertex(uint i)
     {
-        return 0 < i && (uint)i < (uint)vertices.Count && vertices[(int)i] != null;
+        return 0 < i && i < (uint)vertices.Count && vertices[(int)i] != null;
     }
 
     /// <summary>
@@ -1495,7 +1495,7 @@ public class KineticSLGraph
     /// </returns>
     public bool isEdge(uint i)
     {
-        return 0 < i && (uint)i < (uint)edges.Count && edges[(int)i] != null;
+        return 0 < i && i < (uint)edges.Count && edges[(int)i] != null;
     }
 
     /// <summary>
@@ -1822,7 +1822,7 @@ public class KineticSLGraph
             e_ins = getCWEdge(e_outs, v);
         }
 
-        assert(e_ins != (uint)0 && e_outs != (uint)0);
+        assert(e_ins != 0 && e_outs != 0);
         // The four links must be written after e_ins and e_outs are chosen; writing them earlier
         // would let getConeCCWEdge walk a half-linked ring.
         setCWEdge(e, v, e_ins);

@@ -145,7 +145,7 @@ namespace ixrovia
                 if (noEvents % 10000 == 0 || isComputed())
                 {
                     // Report about remaining motorcycles
-                    uint count = (uint)getNoAliveMcs();
+                    uint count = getNoAliveMcs();
                     // The last value is the crashed share in percent: 30 alive of 120 gives 75.
                     Logger.Mcg.log(Logger.Loglevel.LL_INFO, String.Format("Remaining no. of alive mcs: {0} of {1}  ({2} crashed)\n", count, mcs.Count, (100.0 - (100.0 * count) / mcs.Count)));
                 }
@@ -427,7 +427,7 @@ namespace ixrovia
                 for (uint h = maxCrashedHeight - 1; h > 0; --h)
                 {
                     string line = "";
-                    uint boundary = (uint)Math.Ceiling(((double)(h * maxCountPerBin) / (double)maxCrashedHeight));
+                    uint boundary = (uint)Math.Ceiling(((double)(h * maxCountPerBin) / maxCrashedHeight));
                     for (uint i = 0; i < histogramLength; ++i)
                     {
 
@@ -624,9 +624,8 @@ namespace ixrovia
 
                 // Now we know how many mcs crashed here ... check first whether one of them crashed into a wall.
                 bool oneCrashedIntoWall = false;
-                foreach (uint tmcidx in atlast)
+                foreach (uint othermcidx in atlast)
                 {
-                    uint othermcidx = tmcidx;
                     if (mcs[(int)othermcidx].isCrashedIntoWall())
                     {
                         Logger.Mcg.log(Logger.Loglevel.LL_DEBUG, String.Format("    mc {0} crashed into a wall.\n",
@@ -650,23 +649,21 @@ namespace ixrovia
                 }
                 // End points (0,0) and (2e-10,0) with crash times 1 and 1 give (1e-10,0) at time
                 // 1.
-                sum_pos = sum_pos / (double)(atlast.Count);
+                sum_pos = sum_pos / atlast.Count;
                 sum_times = sum_times / atlast.Count;
 
                 // Check whether crash-vertex already had been hit. And if so, do not do anything any more.
                 Rect tmp = new Rect(sum_pos, eps.ZERO, eps.ZERO);
 
-                ISet<uint> hashcells;
-                hashcells = mchash.getObjectsAt(tmp);
+                ISet<uint> hashcells = mchash.getObjectsAt(tmp);
                 // An empty result here throws ArithmeticException.
                 if (hashcells.Count == 0)
                 {
                     throw new ArithmeticException();
                 }
                 bool doNothingMoreHere = false;
-                foreach (uint tmcidx in hashcells)
+                foreach (uint othermcidx in hashcells)
                 {
-                    uint othermcidx = tmcidx;
                     Motorcycle othermc = mcs[(int)othermcidx];      // for motorcycle mc
                     double crash2ndDistance = othermc.getTimeAtPos(sum_pos); // get its time at ...
                     // The group's own members reach this point at about sum_times, so only a trace
@@ -780,9 +777,8 @@ namespace ixrovia
 
 
             // store events after sorting
-            foreach (Vector object1 in grid_line_cuts)
+            foreach (Vector pos in grid_line_cuts)
             {
-                Vector pos = object1;
                 double event_time = mc.getTimeAtPos(pos);
                 if (Double.IsNaN(event_time))
                 {

@@ -36,9 +36,8 @@ namespace ixrovia
             Logger.Mcg.log(Logger.Loglevel.LL_INFO, "Determine motorcycles...\n");
             // Insert motorcycle
             KineticSLGraph wf = sk.getWavefront();
-            foreach (uint vidx in wf.getVertexSet())
+            foreach (uint v in wf.getVertexSet())
             {
-                uint v = vidx;
                 if (sk.isWfVertexReflex(v))
                 {
                     // A reflex vertex with degree other than 2 throws, since the two incident
@@ -47,7 +46,7 @@ namespace ixrovia
                     {
                         throw new ArithmeticException();
                     }
-                    Ray speed = wf.getVertex(vidx).vel;
+                    Ray speed = wf.getVertex(v).vel;
                     // Appended together with launchMotorcycle, so entry i belongs to motorcycle i.
                     // Motorcycles launched later have larger indices, and mcStartedAtVertex relies
                     // on this.
