@@ -803,9 +803,9 @@ public class KineticSLGraph
         assert(!isAdjacent(edge.s, u));
         assert(!isAdjacent(edge.d, u));
 
-        uint S_0DEG = getVertexDegree(u);
-        uint SS_0DEG = getVertexDegree(edge.s);
-        uint DD_0DEG = getVertexDegree(edge.d);
+        uint uDegree = getVertexDegree(u);
+        uint sDegree = getVertexDegree(edge.s);
+        uint dDegree = getVertexDegree(edge.d);
 
         // Join eid1 between edge.s and u and eid2 between u and edge.d.
         //  and decide neighbors of those edges.
@@ -857,9 +857,9 @@ public class KineticSLGraph
         connectEdgeEnd(eid1, true, time, eps);
         connectEdgeEnd(eid2, true, time, eps);
 
-        assert(S_0DEG + 2 == getVertexDegree(u));
-        assert(SS_0DEG == getVertexDegree(edge.s));
-        assert(DD_0DEG == getVertexDegree(edge.d));
+        assert(uDegree + 2 == getVertexDegree(u));
+        assert(sDegree == getVertexDegree(edge.s));
+        assert(dDegree == getVertexDegree(edge.d));
 
         //Finally, eliminate the original one.
         deleteEdge(e);
@@ -1230,9 +1230,9 @@ public class KineticSLGraph
         uint v1 = getOppositeVertex(e1, v);
         uint v2 = getOppositeVertex(e2, v);
 
-        uint S_0DEG = getVertexDegree(v);
-        uint v1_0DEG = getVertexDegree(v1);
-        uint v2_0DEG = getVertexDegree(v2);
+        uint vDegree = getVertexDegree(v);
+        uint v1Degree = getVertexDegree(v1);
+        uint v2Degree = getVertexDegree(v2);
 
         ed.s = v1;
         ed.d = v2;
@@ -1294,9 +1294,9 @@ public class KineticSLGraph
         deleteEdge(e1);
         deleteEdge(e2);
 
-        assert(S_0DEG == getVertexDegree(v) + 2);
-        assert(v1_0DEG == getVertexDegree(v1));
-        assert(v2_0DEG == getVertexDegree(v2));
+        assert(vDegree == getVertexDegree(v) + 2);
+        assert(v1Degree == getVertexDegree(v1));
+        assert(v2Degree == getVertexDegree(v2));
         return ein;
     }
 

@@ -312,7 +312,7 @@ namespace ixrovia
         /// </summary>
         public void printStatistics()
         {
-            double var = 0;
+            double sumSquaredErrors = 0;
             double tracelensum = 0;
             // Starting at 1 keeps every row boundary at least 1, so empty bins never print an "O".
             uint maxCountPerBin = 1;
@@ -357,7 +357,7 @@ namespace ixrovia
                     double tracelen = (s.getEnd() - s.getStart()).len();
                     double err = tracelen - tracelensum / (mcs.Count - noEscaped);
 
-                    var += err * err;
+                    sumSquaredErrors += err * err;
                 }
 
                 if (mcs.Count < noEscaped) throw new ArithmeticException();
@@ -372,7 +372,7 @@ namespace ixrovia
                 }
                 if (n > 1) // ==1 would be a division by zero
                 {
-                    Logger.Mcg.log(Logger.Loglevel.LL_INFO, String.Format("  Trace length variance:     {0}\n", var / (n - 1)));
+                    Logger.Mcg.log(Logger.Loglevel.LL_INFO, String.Format("  Trace length variance:     {0}\n", sumSquaredErrors / (n - 1)));
                 }
                 else
                 {
@@ -653,9 +653,9 @@ namespace ixrovia
                 sum_times = sum_times / atlast.Count;
 
                 // Check whether crash-vertex already had been hit. And if so, do not do anything any more.
-                Rect tmp = new Rect(sum_pos, eps.ZERO, eps.ZERO);
+                Rect crashBox = new Rect(sum_pos, eps.ZERO, eps.ZERO);
 
-                ISet<uint> hashcells = mchash.getObjectsAt(tmp);
+                ISet<uint> hashcells = mchash.getObjectsAt(crashBox);
                 // An empty result here throws ArithmeticException.
                 if (hashcells.Count == 0)
                 {
@@ -665,14 +665,14 @@ namespace ixrovia
                 foreach (uint othermcidx in hashcells)
                 {
                     Motorcycle othermc = mcs[(int)othermcidx];      // for motorcycle mc
-                    double crash2ndDistance = othermc.getTimeAtPos(sum_pos); // get its time at ...
+                    double crash2ndTime = othermc.getTimeAtPos(sum_pos); // get its time at ...
                     // The group's own members reach this point at about sum_times, so only a trace
                     // that arrived more than ZERO_EVENT earlier blocks it.
                     if (othermc.getTrace().getDistance(sum_pos) < eps.ZERO &&
-                        crash2ndDistance < sum_times - eps.ZERO_EVENT)
+                        crash2ndTime < sum_times - eps.ZERO_EVENT)
                     {
                         Logger.Mcg.log(Logger.Loglevel.LL_DEBUG, String.Format(
-                            "    mc {0} was there already. time-diff: {1}\n", othermcidx, sum_times - crash2ndDistance));
+                            "    mc {0} was there already. time-diff: {1}\n", othermcidx, sum_times - crash2ndTime));
                         doNothingMoreHere = true;
                     }
                 }
@@ -690,9 +690,9 @@ namespace ixrovia
                         mcs[(int)tmcidx].setTraceEndpoint(sum_pos);
 
                     // launch new mc ...
-                    Tuple<bool, Vector> tmp2 = handleHigherDegreeCrash(atlast, sum_pos);
-                    Vector newSpeed = tmp2.Item2;
-                    if (tmp2.Item1)
+                    Tuple<bool, Vector> launch = handleHigherDegreeCrash(atlast, sum_pos);
+                    Vector newSpeed = launch.Item2;
+                    if (launch.Item1)
                     {
                         // The new motorcycle starts at the mean crash time, which launchMotorcycle
                         // requires to be non-negative.
@@ -708,9 +708,9 @@ namespace ixrovia
 
             // Re-insert motorcycle crashes which block each other
             reInsertMcs.Reverse();
-            foreach (Tuple<double, uint> object1 in reInsertMcs)
+            foreach (Tuple<double, uint> crash in reInsertMcs)
             {
-                lastCrashedMcs.AddFirst(object1);
+                lastCrashedMcs.AddFirst(crash);
             }
         }
 

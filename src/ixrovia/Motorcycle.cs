@@ -117,10 +117,6 @@ namespace ixrovia
         }
 
         /// <summary>
-        /// The time at which its line meets the segment, within tol of the segment's ends; NaN
-        /// when the two are parallel or the line passes the segment by.
-        /// </summary>
-        /// <summary>
         /// The time at which it meets the other motorcycle coming head-on along its line (within
         /// tol); NaN when the two do not drive toward each other on one line.
         /// </summary>
@@ -133,6 +129,10 @@ namespace ixrovia
             return (along + starttime * d.len() + other.starttime * e.len()) / (d.len() + e.len());
         }
 
+        /// <summary>
+        /// The time at which its line meets the segment, within tol of the segment's ends; NaN
+        /// when the two are parallel or the line passes the segment by.
+        /// </summary>
         internal double getHitTime(Segment seg, double tol)
         {
             Vector d = speed.dir, e = seg.getDir(), w = seg.getStart() - speed.start;

@@ -53,20 +53,20 @@ namespace ixrovia
                     mcStartVertex.Add(v);
                     launchMotorcycle(speed.getDir(), speed.getStart(), 0);
                     // This is to store crashed vertex, and the base edges
-                    uint v1i = wf.getAnIncidentEdge(v);
-                    uint v1 = wf.getCWEdge(v1i, v);
-                    uint v2 = wf.getOppositeVertex(v1i, v);
-                    uint v3 = wf.getOppositeVertex(v1, v);
+                    uint e1 = wf.getAnIncidentEdge(v);
+                    uint e2 = wf.getCWEdge(e1, v);
+                    uint v1 = wf.getOppositeVertex(e1, v);
+                    uint v2 = wf.getOppositeVertex(e2, v);
                     // The sign of det3 fixes which incident edge goes into Item1 and which into
                     // Item2, giving every pair the same orientation.
-                    if (Vector.det3(wf.getVertexPos(v2, sk.getEpsilons().ZERO), wf.getVertexPos(v, sk.getEpsilons().ZERO),
-                        wf.getVertexPos(v3, sk.getEpsilons().ZERO)) <= 0)
+                    if (Vector.det3(wf.getVertexPos(v1, sk.getEpsilons().ZERO), wf.getVertexPos(v, sk.getEpsilons().ZERO),
+                        wf.getVertexPos(v2, sk.getEpsilons().ZERO)) <= 0)
                     {
-                        mcBaseEdges.Add(new Tuple<uint, uint>(v1i, v1));
+                        mcBaseEdges.Add(new Tuple<uint, uint>(e1, e2));
                     }
                     else
                     {
-                        mcBaseEdges.Add(new Tuple<uint, uint>(v1, v1i));
+                        mcBaseEdges.Add(new Tuple<uint, uint>(e2, e1));
                     }
                 }
             }
