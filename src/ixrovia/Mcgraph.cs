@@ -318,7 +318,6 @@ namespace ixrovia
             uint maxCountPerBin = 1;
 
             uint noCrashedMcsOutOfHash = 0;
-            uint noCrashedMcsOutOfBBox = 0;
             uint noEscaped = 0;
             uint noOutOfBBoxInBBox = 0;
             //
